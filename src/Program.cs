@@ -43,8 +43,11 @@ namespace MiriVel
                     }
                     break;
                 case ACTION_SHELL:
-                    // args[1] is read without a length check, so "-s" alone throws
-                    // IndexOutOfRangeException.
+                    if (args.Length < 2)
+                    {
+                        Console.WriteLine("unable to find devices");
+                        return;
+                    }
                     MediaDevices.MediaDevice device2 = GetMediaDeviceByDescription(args[1]);
                     if (device2 == null)
                     {
@@ -64,9 +67,8 @@ namespace MiriVel
                         Console.WriteLine(push_file);
                         Console.WriteLine(push_file_name);
                         Console.WriteLine(push_target);
-                        // ProcessTargetPath keeps any trailing separator from args[4], so the
-                        // target should end in '/' or the file name is joined without one.
-                        push_target = ProcessTargetPath(device2, push_target) + push_file_name;
+                        // The target folder may end in '/' or not; the file name is joined with one '\'.
+                        push_target = ProcessTargetPath(device2, push_target).TrimEnd('\\') + "\\" + push_file_name;
                         Console.WriteLine(push_target);
                         device2.Connect();
 
@@ -99,12 +101,12 @@ namespace MiriVel
         
         /// <summary>
         /// Maps a device-style path to a storage path on the device. For example,
-        /// "/sdcard/Download/" on a VISION device becomes "\Internal storage\Download\". The tag
-        /// test here is case-sensitive, unlike the ToUpper checks elsewhere.
+        /// "/sdcard/Download/" on a VISION device becomes "\Internal storage\Download\". The tags
+        /// are tested on the upper-cased description, as elsewhere.
         /// </summary>
         public static String ProcessTargetPath(MediaDevices.MediaDevice device, String path)
         {
-            String name = device.Description;
+            String name = device.Description.ToUpper();
             String target_path = path.Replace("/sdcard","");
             if (name.Contains(VISION_TAG) || name.Contains(TRACKER_TAG))
             {

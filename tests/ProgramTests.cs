@@ -56,6 +56,8 @@ namespace MiriVel.Tests
             File.WriteAllText(file, "hello");
             Run("-s", "0123456789ABCDEF", "push", file, "/sdcard/Download/");
             Assert.Equal("hello", File.ReadAllText(Path.Combine(root, "Glass VISION", "Internal storage", "Download", "note.txt")));
+            Run("-s", "881EFD3BF40E4FF1", "push", file, "/sdcard/Download");
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(root, "Band TRACKER", "Internal storage", "Download", "note.txt")));
         }
 
         [Fact]
