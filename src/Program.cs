@@ -87,9 +87,9 @@ namespace MiriVel
                         String list_target = args[3].Replace("ls ", "");
                         list_target = ProcessTargetPath(device2, list_target);
                         device2.Connect();
-                        foreach (String uploadFile in device2.GetFiles(list_target))
+                        foreach (String listed_file in device2.GetFiles(list_target))
                         {
-                            Console.WriteLine(uploadFile);
+                            Console.WriteLine(listed_file);
                         }
                         device2.Disconnect();
                     }
